@@ -4,18 +4,6 @@ using System.Windows.Controls;
 
 namespace BRU_Config.Controls
 {
-    #region вспомогательные Event
-    public class ReleEventArgs : RoutedEventArgs
-    {
-        /// <summary>
-        /// RoutedEvent must be set before Source; setting Source first throws. The first Source
-        /// assigned also becomes OriginalSource, which handlers cast.
-        /// </summary>
-        public ReleEventArgs(int t, RoutedEvent ev, object obj) { _номер_зоны = t; RoutedEvent= ev; Source = obj; }
-        private int _номер_зоны;
-        public int НомерЗоны { get { return _номер_зоны; } }
-    }
-    #endregion
     public partial class ButtonWithNumber : UserControl
     {
         /// <summary>

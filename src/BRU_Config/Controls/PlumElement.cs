@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ToolSet.Collections.Generic;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
 
