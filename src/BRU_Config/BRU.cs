@@ -712,10 +712,9 @@ namespace BRU_Config {
                     {
                         byte ReleNumber = reader.ReadByte();
 
-                        Rele rel = new Rele(ReleNumber, this.ГлобальнаяБлокировка);
-                        rel.Width = 150;
-                        rel.Height = 50;
-                        rel.ReleName.Content = "Реле " + ReleNumber;
+                        // As in the factory preset: made free first, so it keeps its AddClicked handler.
+                        r.AddFreeRele(ReleNumber);
+                        Rele rel = (Rele)(r.СвободныеРеле.RELES.Children[r.СвободныеРеле.RELES.Children.Count - 1]);
 
                         TrigerEdit t = r.AddRele(rel);
 
