@@ -812,6 +812,8 @@ namespace BRU_Config {
                     r.Содержимое.PlumstackPanel.TRStack.Children.Clear();
                     r.СвободныеРеле.RELES.Children.Clear();
                     r.Содержимое.triggerStack.TRStack.Children.Clear();
+                    // AddPlum refuses a blocked section, and the loops are added before the relays.
+                    r.Bloked = false;
                 }
 
 
