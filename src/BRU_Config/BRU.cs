@@ -948,12 +948,12 @@ namespace BRU_Config {
         private void buttonПрограмм_Click(object sender, RoutedEventArgs e)
         {
             if (this.БлокироватьВсеДействия) return;
-            DeviceProgramm d = new DeviceProgramm();
             if (this.ИмяПорта == "" || this.ИмяПорта == null)
             {
                 MessageBox.Show("Не выбран COM порт для связи!", "Внимание!");
                 return;
             }
+            DeviceProgramm d = new DeviceProgramm();
 
             d.Owner = (Window)this;
             d.ИмяПорта = this.ИмяПорта;

@@ -46,6 +46,16 @@ namespace BRU_Config.Tests
             foreach (string file in new[] { "Controls/PlumElement.xaml", "Controls/TrigerEdit.xaml", "DataControls/One_record.xaml" })
                 Assert.Equal("editComment_LostFocus", (string)Named(file, "editComment").Attribute("LostFocus"));
 
+            // RazdelStack.ТекущийРаздел and Razdel.AddRele scroll sections, loops and relays into view.
+            foreach (var panel in new[] { Named("Controls/RazdelStack.xaml", "ZONES"), Named("Controls/BRUTree.xaml", "BruTreestack") })
+            {
+                Assert.Equal(Wpf + "ScrollViewer", panel.Parent.Name);
+                Assert.Equal("Auto", (string)panel.Parent.Attribute("VerticalScrollBarVisibility"));
+            }
+
+            // LCommen follows editComment in the same cell; a click into the open editor must not reach the label.
+            Assert.True((int?)Named("DataControls/One_record.xaml", "editComment").Attribute("Panel.ZIndex") > ((int?)Named("DataControls/One_record.xaml", "LCommen").Attribute("Panel.ZIndex") ?? 0));
+
             // DeviceProgramm reports one step per row, rows 0..24.
             Assert.Equal("25", (string)Named("Dialogs/DeviceProgramm.xaml", "myProgressBar").Attribute("Maximum"));
         }

@@ -26,7 +26,7 @@ namespace BRU_Config.DataControls {
         
         public bool ВРежимеРедактирования;
         
-        private string _Описание;
+        private string _Описание = "";
         
         private int _НомерСтроки;
         
