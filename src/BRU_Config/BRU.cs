@@ -295,6 +295,8 @@ namespace BRU_Config {
                 if (this.НетЕщеФайла)
                 {
                     this.SHS.Children.Clear();
+                    // Sections that a failed load had already added go as well.
+                    this.razdelStack1.ZONES.Children.Clear();
 
                     int ЧислоШлейфов = this.ЧислоШС();
 
@@ -339,6 +341,9 @@ namespace BRU_Config {
 
                         r.Содержимое.РежимВводаЗадержки = E_РежимВводаЗадержки.секунды;
                     }
+
+                    // A failed load may have left one of the removed sections current.
+                    this.razdelStack1.ТекущийРаздел = (Razdel)this.razdelStack1.ZONES.Children[0];
                 }
             }
 
@@ -485,9 +490,10 @@ namespace BRU_Config {
                 return false;
             }
             
+            FileStream stream = null;
             try
             {
-                var stream = new FileStream(Fil, FileMode.CreateNew);
+                stream = new FileStream(Fil, FileMode.CreateNew);
                 var writer = new BinaryWriter(stream);
 
                 // Format byte 17 followed by compatibility byte 0; LoadData rejects any other
@@ -571,6 +577,9 @@ namespace BRU_Config {
             }
             catch (Exception e)
             {
+                // Closing flushes what is left and can fail the same way; the file is released
+                // either way.
+                try { if (stream != null) stream.Close(); } catch { }
                 MessageBox.Show("Ошибка записи файла конфигурации " + Fil + " " + e.Message, "Внимание!");
 
                 return false;
@@ -592,9 +601,10 @@ namespace BRU_Config {
 
             if (!File.Exists(Fil)) return false;
 
+            FileStream stream = null;
             try
             {
-                var stream = new FileStream(Fil, FileMode.Open);
+                stream = new FileStream(Fil, FileMode.Open);
                 var reader = new BinaryReader(stream);
                 byte b = reader.ReadByte();
                 if (b != 17)
@@ -748,6 +758,7 @@ namespace BRU_Config {
             }
             catch (Exception e)
             {
+                if (stream != null) stream.Close();
                 MessageBox.Show("Ошибка чтения файла данных " + Fil + " " + e.Message, "Внимание!");
 
                 return false;
@@ -765,6 +776,7 @@ namespace BRU_Config {
         /// </summary>
         public bool ЗагрузкаИзПрибора()
         {
+            ReleOn r1 = null;
             try
             {
                 bool Есть = false;
@@ -786,7 +798,7 @@ namespace BRU_Config {
 
                 if (Есть && MessageBox.Show("Данные текущей конфигурации будут потеряны! Продолжить?", "Подтвердите", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.No) return false;
 
-                ReleOn r1 = new ReleOn(this.ИмяПорта);
+                r1 = new ReleOn(this.ИмяПорта);
 
                 if (!r1.ОткрытьПорт())
                 {
@@ -912,6 +924,7 @@ namespace BRU_Config {
             }
             catch (Exception e)
             {
+                if (r1 != null) r1.Close();
                 MessageBox.Show("Ошибка загрзки данных из ВЭРС БРУ" + e.Message, "Внимание!");
 
                 Splasher.CloseSplash();

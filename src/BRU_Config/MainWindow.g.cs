@@ -45,20 +45,21 @@ namespace BRU_Config {
         /// Сдвигает окно так, чтобы оно целиком было видно на экране
         /// </summary>
         public void MoveIntoView() {
-            if (_windowTop + _windowHeight > System.Windows.SystemParameters.VirtualScreenHeight) {
-                _windowTop = System.Windows.SystemParameters.VirtualScreenHeight - _windowHeight;
+            // The virtual screen starts left of or above zero when a monitor lies there.
+            if (_windowTop + _windowHeight > System.Windows.SystemParameters.VirtualScreenTop + System.Windows.SystemParameters.VirtualScreenHeight) {
+                _windowTop = System.Windows.SystemParameters.VirtualScreenTop + System.Windows.SystemParameters.VirtualScreenHeight - _windowHeight;
                 НадоМенять = true;
             }
-            if (_windowLeft + _windowWidth > System.Windows.SystemParameters.VirtualScreenWidth) {
-                _windowLeft = System.Windows.SystemParameters.VirtualScreenWidth - _windowWidth;
+            if (_windowLeft + _windowWidth > System.Windows.SystemParameters.VirtualScreenLeft + System.Windows.SystemParameters.VirtualScreenWidth) {
+                _windowLeft = System.Windows.SystemParameters.VirtualScreenLeft + System.Windows.SystemParameters.VirtualScreenWidth - _windowWidth;
                 НадоМенять = true;
             }
-            if (_windowTop < 0) {
-                _windowTop = 0;
+            if (_windowTop < System.Windows.SystemParameters.VirtualScreenTop) {
+                _windowTop = System.Windows.SystemParameters.VirtualScreenTop;
                 НадоМенять = true;
             }
-            if (_windowLeft < 0) {
-                _windowLeft = 0;
+            if (_windowLeft < System.Windows.SystemParameters.VirtualScreenLeft) {
+                _windowLeft = System.Windows.SystemParameters.VirtualScreenLeft;
                 НадоМенять = true;
             }
         }
@@ -98,8 +99,8 @@ namespace BRU_Config {
                 _windowWidth = this.Width;
                 _windowTop = Top;
                 _windowLeft = Left;
-                if (_windowTop + mainTable.ActualHeight < System.Windows.SystemParameters.VirtualScreenHeight
-                    && _windowLeft + mainTable.ActualWidth < System.Windows.SystemParameters.VirtualScreenWidth) {
+                if (_windowTop + mainTable.ActualHeight < System.Windows.SystemParameters.VirtualScreenTop + System.Windows.SystemParameters.VirtualScreenHeight
+                    && _windowLeft + mainTable.ActualWidth < System.Windows.SystemParameters.VirtualScreenLeft + System.Windows.SystemParameters.VirtualScreenWidth) {
                     SizeToContent = System.Windows.SizeToContent.WidthAndHeight;
                 }
             }

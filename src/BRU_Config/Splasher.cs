@@ -23,17 +23,23 @@ namespace BRU_Config {
         /// </summary>
         public static void ShowSplash() {
             if(mSplash!=null){
-                mSplash.Dispatcher.BeginInvoke(new Action(
+                // Taken now, as the new thread may replace mSplash before this runs.
+                Window Прежний = mSplash;
+                Прежний.Dispatcher.BeginInvoke(new Action(
                     () => {
-                        mSplash.Close();
+                        Прежний.Close();
                     }
                     ));
             }
+            // Returns once the new window is in mSplash, so a CloseSplash right after closes it.
+            var Создан = new ManualResetEvent(false);
             var t = new Thread(
               new ThreadStart(
                 () => { 
                     Splash = new BRU_Config.Dialogs.Loading();
-                    Splash.ShowDialog();
+                    Window Окно = Splash;
+                    Создан.Set();
+                    Окно.ShowDialog();
                 }
               )
             );
@@ -41,15 +47,17 @@ namespace BRU_Config {
             // WPF windows require an STA thread.
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
+            Создан.WaitOne();
         }
         public static void CloseSplash(){
 
             if(mSplash!=null){
                 // Close goes through the splash window's Dispatcher because the window belongs to
                 // the splash thread.
-                mSplash.Dispatcher.BeginInvoke(new Action(
+                Window Закрываемый = mSplash;
+                Закрываемый.Dispatcher.BeginInvoke(new Action(
                     () => {
-                        mSplash.Close();
+                        Закрываемый.Close();
                     }
                     ));
                 if(mSplash is IDisposable){

@@ -70,6 +70,7 @@ namespace BRU_Config.Common
                      MessageBoxButton.OK, MessageBoxImage.Hand);
                 return false;
             }
+            comPort.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(comPort_DataReceived);
             comPort.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(comPort_DataReceived);
             return true;
         }
@@ -82,13 +83,14 @@ namespace BRU_Config.Common
                     return false;
                 // Loops 1 to 24 map to a single bit across bytes 4 to 6. For example, loop 10 sets
                 // byte 5 to 1 << 1 = 0x02. Any other number sends the frame with an empty mask.
+                Array.Clear(comBuffer, 4, 3);
                 if (НомерШлейфа > 0 && НомерШлейфа < 9)
                     comBuffer[4] = (byte)(1 << (НомерШлейфа - 1));
                 if (НомерШлейфа >= 9 && НомерШлейфа < 17)
                     comBuffer[5] = (byte)(1 << (НомерШлейфа - 9));
                 if (НомерШлейфа >= 17 && НомерШлейфа < 25)
                     comBuffer[6] = (byte)(1 << (НомерШлейфа - 17));
-                comBuffer[7] = КонтрСумма(comBuffer, 7);
+                comBuffer[7] = КонтрСумма(comBuffer, 6);
 
                 // Polls CTS up to five times at 100 ms intervals before reporting that the device
                 // is not ready.

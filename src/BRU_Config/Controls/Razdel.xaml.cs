@@ -419,7 +419,9 @@ namespace BRU_Config.Controls
                     // second.
                     progressBarAnimation.Duration = new Duration(TimeSpan.FromSeconds(te.Задержка));
                     progressBarAnimation.AutoReverse = false;
-                    progressBarAnimation.Completed += new EventHandler(progressBarAnimation_Completed);
+                    // Only the bar still shown goes on with the chain: a bar of a stopped run
+                    // also completes, and after a restart it would advance the new run.
+                    progressBarAnimation.Completed += (o, a) => { if (te.SimulateStack.Children[0] == s) progressBarAnimation_Completed(o, a); };
 
                     s.progressBar.BeginAnimation(System.Windows.Controls.Primitives.RangeBase.ValueProperty, progressBarAnimation);
                 }
@@ -861,8 +863,9 @@ namespace BRU_Config.Controls
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // The handler is attached on Loaded, so a control loaded more than once subscribes
-            // again and repeats RazdelChanged for each subscription.
+            // Loaded comes again each time the control is shown again, so the handler is taken off
+            // first and stays attached once.
+            Содержимое.triggerStack.TriggerStackDataChanged -= new RoutedEventHandler(MyDataChanged);
             Содержимое.triggerStack.TriggerStackDataChanged += new RoutedEventHandler(MyDataChanged);
         }
     }

@@ -121,7 +121,11 @@ namespace BRU_Config.Controls
 
             else
             {
-                Задержка = int.Parse(Rele_textBox.Text);
+                // A digit string past the int range clamps to the top; pasted non-digits keep the
+                // last delay.
+                int Значение;
+                if (int.TryParse(Rele_textBox.Text, out Значение)) Задержка = Значение;
+                else Задержка = AreAllValidNumericChars(Rele_textBox.Text) ? int.MaxValue : _Задержка;
             }
         }
 
@@ -254,6 +258,7 @@ namespace BRU_Config.Controls
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            timePicker.TimeControlDataChanged -= new RoutedEventHandler(TimeControlDataChanged);
             timePicker.TimeControlDataChanged += new RoutedEventHandler(TimeControlDataChanged);
         }
 
@@ -288,7 +293,9 @@ namespace BRU_Config.Controls
                 }
                 else
                 {
-                    Задержка = int.Parse(Rele_textBox.Text);
+                    int Значение;
+                    if (int.TryParse(Rele_textBox.Text, out Значение)) Задержка = Значение;
+                    else Задержка = AreAllValidNumericChars(Rele_textBox.Text) ? int.MaxValue : _Задержка;
                 }
             }
             else

@@ -44,7 +44,9 @@ namespace BRU_Config.Controls
             }
             else if (e.Key == Key.Escape)
             {
-                // Raises DoneEdit without storing, so Текст keeps its last stored value.
+                // Raises DoneEdit without storing, and puts the stored text back in the box, so the
+                // LostFocus that follows keeps Текст at its last stored value.
+                textBox.Text = _Текст;
                 RoutedEventArgs newEventArgs = new ReleEventArgs(0, DoneEditEvent, this);
                 RaiseEvent(newEventArgs);
             }

@@ -273,9 +273,10 @@ namespace BRU_Config.DataControls
             if (!File.Exists(ПолноеИмяФайлаЗаписей))
                 return false;
 
+            FileStream fL = null;
             try
             {
-                FileStream fL = new FileStream(ПолноеИмяФайлаЗаписей, FileMode.Open);
+                fL = new FileStream(ПолноеИмяФайлаЗаписей, FileMode.Open);
                 BinaryReader br = new BinaryReader(fL);
 
                 // File layout: byte 15, byte version 0, Int32 row count, then per row: string
@@ -320,7 +321,9 @@ namespace BRU_Config.DataControls
             }
             catch (Exception e)
             {
-                // Rows read before the error stay in the list.
+                // Rows read before the error stay in the list; the file is released for the next
+                // save.
+                if (fL != null) fL.Close();
                 MessageBox.Show("Ошибка чтения файла конфигурации " + ПолноеИмяФайлаЗаписей + " " + e.Message, "Внимание!"); return false;
             }
             return true;
@@ -359,11 +362,12 @@ namespace BRU_Config.DataControls
                 MessageBox.Show("Ошибка удаления старого файла конфигурации " + ПолноеИмяФайлаЗаписей + " " + e.Message, "Внимание!"); return false;
             }
 
+            FileStream FL = null;
             try
             {
 
                 //Создать новый файл
-                FileStream FL = new FileStream(ПолноеИмяФайлаЗаписей, FileMode.CreateNew);
+                FL = new FileStream(ПолноеИмяФайлаЗаписей, FileMode.CreateNew);
                 BinaryWriter bw = new BinaryWriter(FL);
                 bw.Write((byte)15);//  КЛЮЧ
                 bw.Write((byte)0);// Версия
@@ -387,6 +391,9 @@ namespace BRU_Config.DataControls
             }
             catch (Exception e)
             {
+                // Closing flushes what is left and can fail the same way; the file is released
+                // either way.
+                try { if (FL != null) FL.Close(); } catch { }
                 MessageBox.Show("Ошибка записи файла конфигурации " + ПолноеИмяФайлаЗаписей + " " + e.Message, "Внимание!");
                 return false;
             }

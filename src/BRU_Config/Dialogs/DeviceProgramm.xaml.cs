@@ -130,9 +130,9 @@ namespace BRU_Config.Dialogs
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                MessageBox.Show("Нет готовности устройства на порту " + ИмяПорта, "Ошибка!", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Нет готовности устройства на порту " + ИмяПорта + "\n\r" + ex.Message, "Ошибка!", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
 
@@ -166,7 +166,7 @@ namespace BRU_Config.Dialogs
                     comBuffer[i + 4] = (byte)(ШлейфыПоЗонам[i]);
                 }
 
-                for (int i = 53 - iКоличествоШлейфов; i < 53; i++)
+                for (int i = iКоличествоШлейфов + 5; i < 53; i++)
                 {
                     comBuffer[i] = 0;
                 }
