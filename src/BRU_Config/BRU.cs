@@ -968,7 +968,7 @@ namespace BRU_Config {
             }
             DeviceProgramm d = new DeviceProgramm();
 
-            d.Owner = (Window)this;
+            d.Owner = this;
             d.ИмяПорта = this.ИмяПорта;
 
             // соотвествия шлейфов - реле разделам

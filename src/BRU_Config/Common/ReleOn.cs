@@ -187,7 +187,7 @@ namespace BRU_Config.Common
                 LocalComBuffer[2] = 0x00;
                 LocalComBuffer[3] = (byte)(0x00 + 7); // CMD 7 - 
                 LocalComBuffer[4] = НомерСтроки;// Номер считываемой строки
-                LocalComBuffer[5] = (byte)(КонтрСумма(LocalComBuffer, 5));
+                LocalComBuffer[5] = КонтрСумма(LocalComBuffer, 5);
                 // Проверим , что порт не занят и прибор готов к обмену
                 if (!comPort.CtsHolding)
                 {

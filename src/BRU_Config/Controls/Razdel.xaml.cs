@@ -78,7 +78,7 @@ namespace BRU_Config.Controls
                 if (_Bloked != value)
                 {
                     _Bloked = value;
-                    RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+                    RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
                     RaiseEvent(newEventArgs);
                 }
                 Содержимое.triggerStack.Блокирован = _Bloked;
@@ -146,7 +146,7 @@ namespace BRU_Config.Controls
                         image2.Source = КартNone;
                         label.Content = "Раздел " + НомерРаздела;
                     }
-                    RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+                    RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
                     RaiseEvent(newEventArgs);
                     
                 }
@@ -169,7 +169,7 @@ namespace BRU_Config.Controls
                     if (value.Length > 100) _Описание = value.Substring(0, 100);
                     else
                         _Описание = value;
-                    RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+                    RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
                     RaiseEvent(newEventArgs);
                 }
                 // An empty description shows the placeholder text in the label, but the stored
@@ -320,7 +320,7 @@ namespace BRU_Config.Controls
                 cl.FlashRectangle.BeginAnimation(OpacityProperty, ButtonFlashAnimation);
 
                 //generate event   
-                RoutedEventArgs newEventArgs = new ReleEventArgs(1, SimulateClickEvent, (object)this);
+                RoutedEventArgs newEventArgs = new ReleEventArgs(1, SimulateClickEvent, this);
                 RaiseEvent(newEventArgs);
 
                 //сообщаем БРУ состояние шлейфа
@@ -337,7 +337,7 @@ namespace BRU_Config.Controls
                 cl.labelSimulate.Content = "Симулировать";
 
                 cl.FlashRectangle.BeginAnimation(OpacityProperty, null);
-                RoutedEventArgs newEventArgs = new ReleEventArgs(0, SimulateClickEvent, (object)this);
+                RoutedEventArgs newEventArgs = new ReleEventArgs(0, SimulateClickEvent, this);
                 RaiseEvent(newEventArgs);
                 
                 cl.FlashRectangle.Opacity = 0.0;
@@ -496,7 +496,7 @@ namespace BRU_Config.Controls
         /// </summary>
         void UserControl_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, SelectEvent, (object)this);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, SelectEvent, this);
             RaiseEvent(newEventArgs);
         }
 
@@ -532,7 +532,7 @@ namespace BRU_Config.Controls
 
         void MyDataChanged(object sender, RoutedEventArgs e)
         {
-            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
             RaiseEvent(newEventArgs);
         }
 
@@ -571,7 +571,7 @@ namespace BRU_Config.Controls
             }
             Содержимое.PlumstackPanel.Height = grig;
 
-            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
             RaiseEvent(newEventArgs);
 
             return true;
@@ -601,7 +601,7 @@ namespace BRU_Config.Controls
 
             // PlumDeleted carries the removed PlumElement as its source, so listeners can return
             // that loop to the free list.
-            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, PlemDeletedEvent, (object)sr);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, PlemDeletedEvent, sr);
             RaiseEvent(newEventArgs);
 
             Double grig = 0;
@@ -611,7 +611,7 @@ namespace BRU_Config.Controls
             }
             Содержимое.PlumstackPanel.Height = grig;
 
-            newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+            newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
             RaiseEvent(newEventArgs);
 
         }
@@ -680,7 +680,7 @@ namespace BRU_Config.Controls
             // The relay moves from the free list into the zone, so it is never in both at once.
             СвободныеРеле.RELES.Children.Remove(Кнопка);
 
-            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
             RaiseEvent(newEventArgs);
 
             return te;
@@ -728,7 +728,7 @@ namespace BRU_Config.Controls
 
             if (!b)
                 СвободныеРеле.RELES.Children.Add(sr.Рэле);
-            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, (object)this);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, RazdelChangedEvent, this);
             RaiseEvent(newEventArgs);
         }
 
@@ -758,7 +758,7 @@ namespace BRU_Config.Controls
         private void labelComment_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Clicking the description selects the zone even when editing is not allowed.
-            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, SelectEvent, (object)this);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(НомерРаздела, SelectEvent, this);
             RaiseEvent(newEventArgs);
 
             if (Конфигурация.БлокироватьВсеДействия) return;
@@ -834,7 +834,7 @@ namespace BRU_Config.Controls
             else Описание = "";
 
             // CommentChanged is raised on every confirmed edit, even when the text is unchanged.
-            RoutedEventArgs newEventArgs = new ReleEventArgs(0, CommentChangedEvent, (object)this);
+            RoutedEventArgs newEventArgs = new ReleEventArgs(0, CommentChangedEvent, this);
             RaiseEvent(newEventArgs);
         }
 

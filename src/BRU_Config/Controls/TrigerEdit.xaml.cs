@@ -228,7 +228,7 @@ namespace BRU_Config.Controls
                 if (_Задержка > 2047) //11 бит
                     _Задержка = 2047;
                 Rele_textBox.Text = _Задержка.ToString();
-                this.timePicker.Minutes = (int)_Задержка / 60;
+                this.timePicker.Minutes = _Задержка / 60;
                 this.timePicker.Seconds = _Задержка % 60;
             }
         }

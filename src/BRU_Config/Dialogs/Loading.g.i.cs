@@ -53,8 +53,8 @@ namespace BRU_Config.Dialogs {
             this.myProgressBar.Maximum = 5;
             this.myProgressBar.Value = 0;
             this.progressBarAnimation = new System.Windows.Media.Animation.DoubleAnimation();
-            this.progressBarAnimation.From = new System.Nullable<double>(0);
-            this.progressBarAnimation.To = new System.Nullable<double>(5);
+            this.progressBarAnimation.From = 0;
+            this.progressBarAnimation.To = 5;
             this.progressBarAnimation.Duration = new System.Windows.Duration(System.TimeSpan.FromSeconds(5));
             this.progressBarAnimation.AutoReverse = false;
             this.progressBarAnimation.Completed += new System.EventHandler(this.progressBarCompleted);
@@ -70,8 +70,8 @@ namespace BRU_Config.Dialogs {
             this.myProgressBar.Maximum = 5;
             this.myProgressBar.Value = 0;
             this.progressBarAnimation = new System.Windows.Media.Animation.DoubleAnimation();
-            this.progressBarAnimation.From = new System.Nullable<double>(0);
-            this.progressBarAnimation.To = new System.Nullable<double>(5);
+            this.progressBarAnimation.From = 0;
+            this.progressBarAnimation.To = 5;
             this.progressBarAnimation.Duration = new System.Windows.Duration(System.TimeSpan.FromSeconds(5));
             this.progressBarAnimation.AutoReverse = false;
             this.progressBarAnimation.Completed += new System.EventHandler(this.progressBarCompleted);
