@@ -530,11 +530,8 @@ namespace BRU_Config {
                 writer.Write((byte)this.razdelStack1.ТекущийРаздел.НомерРаздела);
                 C = this.razdelStack1.ZONES.Children.Count;
                 writer.Write(C);
-                Razdel r;
-                foreach (var r_tmp in this.razdelStack1.ZONES.Children)
+                foreach (Razdel r in this.razdelStack1.ZONES.Children)
                 {
-                    r = (Razdel) r_tmp;
-
                     writer.Write((byte)(r.НомерРаздела));
                     writer.Write((byte)(r.ТипРаздела));
                     writer.Write(r.Описание);

@@ -306,7 +306,6 @@ namespace BRU_Config.Common
             try
             {
                 byte[] Буфер;
-                uint УказательВБуфере;
                 int Counter;
                 Буфер = new byte[0x36];
                 Буфер[0] = 0x11;

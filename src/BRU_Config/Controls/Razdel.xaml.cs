@@ -215,9 +215,9 @@ namespace BRU_Config.Controls
             // to 0. Dictionary.Add throws if the same loop number appears twice.
             Dictionary<int, int> TestData = new Dictionary<int, int>();
 
-            foreach (var item in Конфигурация.SHS.Children)
+            foreach (ButtonWithNumber item in Конфигурация.SHS.Children)
             {
-                TestData.Add(((ButtonWithNumber)item).Number, 0);
+                TestData.Add(item.Number, 0);
             }
 
             foreach (Razdel r in Конфигурация.razdelStack1.ZONES.Children)

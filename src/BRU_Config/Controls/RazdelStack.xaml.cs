@@ -96,7 +96,6 @@ namespace BRU_Config.Controls
             // as it is.
             if (Конфигурация.БлокироватьВсеДействия)
                 return;
-            int Номер = ((ReleEventArgs)e).TriggerNumber;
             Razdel НовыйРаздел = (Razdel)e.Source;
             ТекущийРаздел = НовыйРаздел;
         }

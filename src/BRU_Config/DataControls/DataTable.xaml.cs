@@ -220,9 +220,6 @@ namespace BRU_Config.DataControls
             const double width = 1024;
             const double height = 768;
 
-            var dpiX = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice.M11;
-            var dpiY = 1 / dpiX;
-
             page1.Width = width;
             page1.Height = height;
             page1.Title = "WELVOVIO БРУ Конфигуратор настройка:" + ТекущаяЗапись.Описание;

@@ -62,8 +62,6 @@ namespace BRU_Config.Dialogs
                 comBuffer[3] = 6;
                 comBuffer[4] = (byte)Раздел;
 
-                int НомерРелеВСекции = РелеПоРазделам.Count;
-
                 // Each relay takes two bytes from offset 5, so at most 24 relays fit before the
                 // checksum byte. The first byte holds bits 3..10 of the delay. The second holds
                 // the low 3 delay bits in its top bits and the relay number (0..31) in its low 5

@@ -48,7 +48,7 @@ namespace BRU_Config.Dialogs {
         private void Window_Loaded(object sender, System.Windows.RoutedEventArgs e) {
             System.IntPtr handle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
             int windowLong = GetWindowLong(handle, GWL_STYLE);
-            SetWindowLong(handle, GWL_STYLE, (windowLong & ~524288));
+            SetWindowLong(handle, GWL_STYLE, (windowLong & ~WS_SYSMENU));
             this.myProgressBar.Minimum = 0;
             this.myProgressBar.Maximum = 5;
             this.myProgressBar.Value = 0;
